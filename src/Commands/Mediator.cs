@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+
+namespace ElleLix.Historian.CloudConfigurator.Commands
+{
+    /// <summary>
+    /// Mediator implementation.
+    /// </summary>
+    public static class Mediator
+    {
+        /// <summary>
+        /// Dictionary of lists of subscribers
+        /// </summary>
+        private static IDictionary<string, List<Action<object>>> _pl_dict
+            = new Dictionary<string, List<Action<object>>>();
+
+        /// <summary>
+        /// Function to allow an object's method (callback)
+        /// the ability to be called when a specific key is notified.
+        /// </summary>
+        /// <param name="token">The key</param>
+        /// <param name="callback">The object's method</param>
+        public static void Subscribe(string token, Action<object> callback)
+        {
+            // The first subscriber to a token creates its list. Tokens use the dictionary's
+            // default comparer, so they are case-sensitive, and a null token throws
+            // ArgumentNullException.
+            if (!_pl_dict.ContainsKey(token)) {
+                var list = new List<Action<object>>();
+                list.Add(callback);
+                _pl_dict.Add(token, list);
+            }
+            else {
+                bool found = false;
+                // A callback is not added when one with the same method text is already listed,
+                // even if it is bound to a different target object.
+                foreach (Action<object> a in _pl_dict[token]) {
+                    if (a.Method.ToString() == callback?.Method.ToString()) {
+                        found = true;
+                    }
+                }
+
+                if (!found) {
+                    _pl_dict[token].Add(callback);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Unsubscribe the object's method from the key
+        /// </summary>
+        /// <param name="token">The key</param>
+        /// <param name="callback">The object's method</param>
+        public static void Unsubscribe(string token, Action<object> callback)
+        {
+            if (_pl_dict.ContainsKey(token)) {
+                _pl_dict[token].Remove(callback);
+            }
+        }
+
+        /// <summary>
+        /// Notify all objects subscribed to a key
+        /// </summary>
+        /// <param name="token">The key</param>
+        /// <param name="args">Notification arguments</param>
+        [SuppressMessage("Microsoft.Design", "CA1026:DefaultParametersShouldNotBeUsed")]
+        public static void Notify(string token, object args = null)
+        {
+            if (_pl_dict.ContainsKey(token)) {
+                // Callbacks run synchronously in subscription order. Subscribing or unsubscribing
+                // on the same token from inside a callback changes the list mid-enumeration, and
+                // the foreach then throws.
+                foreach (var item in _pl_dict[token]) {
+                    item(args);
+                }
+            }
+        }
+    }
+}
