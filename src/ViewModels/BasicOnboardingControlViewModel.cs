@@ -39,7 +39,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                 {
                     // Pop removes the entry the previous screen pushed before navigating here, so
                     // each Back uses up one pushed step.
-                    Mediator.Notify((ViewModelNavigate)App.NavigatePreviousViewModels.Pop(), string.Empty);
+                    Mediator.Notify(App.NavigatePreviousViewModels.Pop(), string.Empty);
                 }));
             }
         }

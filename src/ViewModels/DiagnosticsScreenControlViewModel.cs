@@ -193,7 +193,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             {
                 return string.Format(
                     CultureInfo.InvariantCulture,
-                    Resource.ErrorMessageWWOnlineFirewallIssue,
+                    Resource.ErrorMessagePeldaLiaFirewallIssue,
                     Environment.NewLine,
                     uri.Host,
                     NetworkDiagnosticService.GetFullyQualifiedDomainName(),
@@ -207,7 +207,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             {
                 return string.Format(
                     CultureInfo.InvariantCulture,
-                    Resource.ErrorMessageWWOnlineFirewallIssuePort443Blocked,
+                    Resource.ErrorMessagePeldaLiaFirewallIssuePort443Blocked,
                     Environment.NewLine,
                     uri.Host,
                     NetworkDiagnosticService.GetFullyQualifiedDomainName(),

@@ -45,7 +45,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             {
                 return _goToPrevious ?? (_goToPrevious = new RelayCommand(x =>
                 {
-                    Mediator.Notify((ViewModelNavigate)App.NavigatePreviousViewModels.Pop(), string.Empty);
+                    Mediator.Notify(App.NavigatePreviousViewModels.Pop(), string.Empty);
                 }));
             }
         }

@@ -107,7 +107,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             // returns to mode selection.
             if (error == null)
             {
-                Mediator.Notify((ViewModelNavigate)App.NavigatePreviousViewModels.Pop(), error);
+                Mediator.Notify(App.NavigatePreviousViewModels.Pop(), error);
                 return true;
             }
             else if (error != null)
