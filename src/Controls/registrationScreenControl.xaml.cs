@@ -83,6 +83,16 @@ namespace ElleLix.Historian.CloudConfigurator.Controls
             this.RegistrationVM.ShowRegistrationPage();
         }
 
+        private void RegistrationScreenControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            // The view model stays while this view is made anew each time the page is shown, so
+            // the handler comes off when the view leaves and loses its DataContext.
+            if (e.OldValue is RegistrationScreenControlViewModel leftViewModel)
+            {
+                leftViewModel.ShowRegistrationPageRequested -= this.RegistrationVmShowRegistrationPageRequested;
+            }
+        }
+
         private void RegistrationVmShowRegistrationPageRequested(object sender, EventArgs e)
         {
             string regUrl = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];

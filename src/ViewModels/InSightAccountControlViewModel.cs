@@ -64,6 +64,8 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     // Changes only the in-memory setting. An existing account registers through
                     // BaseUrl plus "/DataSource", e.g. ".../api" becomes ".../api/DataSource".
                     ConfigurationManager.AppSettings["DataSourceRegistrationUrl"] = ConfigurationManager.AppSettings["BaseUrl"] + "/DataSource";
+                    // No type is chosen for an existing account, so the registration page reads it.
+                    App.SubscriptionType = SubscriptionType.Unknown;
                     Mediator.Notify(ViewModelNavigate.GoToRegistrationScreenSelection, string.Empty);
                 }));
             }
@@ -97,9 +99,8 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                 // ClientLicense records the detected licence type before the branch.
                 App.LicenseInfo = _pubLicenseInstance.GetLicensingInfo();
                 App.ClientLicense = App.LicenseInfo.LicenseType;
-                // Any licence other than NoLicense goes to trial; only NoLicense offers the
-                // basic/trial choice.
-                if (App.LicenseInfo.LicenseType != LicenseType.NoLicense)
+                // NoLicense goes to trial; a detected licence offers the basic/trial choice.
+                if (App.LicenseInfo.LicenseType == LicenseType.NoLicense)
                 {
                     NavigateToTrial();
                 }

@@ -68,13 +68,14 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             PublisherError error = null;
             if (!PrerequisiteService.LoadPrerequisitesAssembly(out error))
             {
-                // A load failure without an error object returns false with nothing shown.
+                // Only a load error stops the check; with no checker configured the
+                // prerequisites count as met.
                 if (error != null)
                 {
                     Mediator.Notify(ViewModelNavigate.ShowPublisherError, error);
-                }
 
-                return false;
+                    return false;
+                }
             }
 
             // Register and import modes need only the prerequisites assembly; the InTouch

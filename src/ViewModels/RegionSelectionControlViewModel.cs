@@ -208,8 +208,10 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                           }
                           else
                           {
-                              // The diagnostics page goes to DiagnosticsNextScreen when it
-                              // succeeds, so this must be set before navigating there.
+                              // The diagnostics page checks DiagnosticsUrlValidation and goes to
+                              // DiagnosticsNextScreen when it succeeds, so both must be set
+                              // before navigating there.
+                              App.DiagnosticsUrlValidation = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];
                               App.DiagnosticsNextScreen = ViewModelNavigate.GoToInsightAccountSelection;
                               Mediator.Notify(ViewModelNavigate.GoToDiagnosticScreenSelection, string.Empty);
                           }
@@ -234,6 +236,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     Location = "Overridden From Cmd-Line",
                     Type = Development,
                     DataSourceUrl = Application.Current.Properties["OverriddenContentServerUrl"].ToString(),
+                    BaseUrl = Application.Current.Properties["OverriddenContentServerUrl"].ToString(),
                     HelpUrl = "https://portal-na.example/Help/",
                     EssentialEnabled = true,
                     AlarmsEnabled = true

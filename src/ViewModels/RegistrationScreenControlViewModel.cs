@@ -133,7 +133,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                         CultureInfo.InvariantCulture, "-q {0} -d {1}", importFilePath, encryptedRegistrationDetails);
 
                     // In case of InTouch add alarms and events Asset and inTouch application path
-                    if (App.Mode == PublisherType.InTouch || App.Mode == PublisherType.System)
+                    if (App.Mode == PublisherType.InTouch || App.Mode == PublisherType.InTouchMode || App.Mode == PublisherType.System)
                     {
                         // The property may be missing, so the null check comes before ToString.
                         if (Application.Current.Properties["InTouchAppPath"] != null && !string.IsNullOrEmpty(Application.Current.Properties["InTouchAppPath"].ToString()))
@@ -480,7 +480,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     return;
                 }
 
-                if (App.Mode == PublisherType.InTouch || App.Mode == PublisherType.System)
+                if (App.Mode == PublisherType.InTouch || App.Mode == PublisherType.InTouchMode || App.Mode == PublisherType.System)
                 {
                     Mediator.Notify(ViewModelNavigate.GoToInTouchAppSelection, string.Empty);
                     return;
