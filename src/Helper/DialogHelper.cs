@@ -108,7 +108,7 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
             // instead.
             System.Diagnostics.Process.Start(string.IsNullOrEmpty(folderPath)
                 ? Environment.GetFolderPath(Environment.SpecialFolder.Personal)
-                : folderPath);
+                : Path.GetDirectoryName(folderPath));
         }
     }
 }
