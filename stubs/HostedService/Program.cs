@@ -1,5 +1,6 @@
 // Stand-in for the hosted service, which cannot be had here: it serves the region settings and
-// plain sign-in, registration and success pages on a loopback port, answering from each request.
+// plain sign-in, data source registration and success pages on a loopback port, answering from
+// each request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,7 +83,7 @@ namespace ElleLix.Historian.HostedService
                 {
                     if (request.HttpMethod == "POST")
                     {
-                        Register(request, response, root, registrationPath);
+                        Post(request, response, root, registrationPath);
                     }
                     else
                     {
@@ -118,12 +119,35 @@ namespace ElleLix.Historian.HostedService
                 note
                 + "<form method=\"post\" action=\"" + action + "\">"
                 + "<input type=\"hidden\" name=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
+                + "<label>Account name <input type=\"text\" name=\"Account\" /></label> "
+                + "<input type=\"submit\" value=\"Sign in\" />"
+                + "</form>"));
+        }
+
+        /// <summary>
+        /// The page after sign-in: it tells the account's subscription type and asks for the data
+        /// source name, carrying the type and the account on. It holds no registration details.
+        /// </summary>
+        private static void DataSourceForm(HttpListenerResponse response, string action, string subscriptionType, string account, string note)
+        {
+            Write(response, "text/html", Page(
+                "Signed in",
+                "<input type=\"hidden\" id=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
+                + "<p>Signed in as " + HttpUtility.HtmlEncode(account) + ".</p>"
+                + note
+                + "<form method=\"post\" action=\"" + action + "\">"
+                + "<input type=\"hidden\" name=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
+                + "<input type=\"hidden\" name=\"Account\" value=\"" + HttpUtility.HtmlAttributeEncode(account) + "\" />"
                 + "<label>Data source name <input type=\"text\" name=\"DataSourceName\" /></label> "
                 + "<input type=\"submit\" value=\"Register\" />"
                 + "</form>"));
         }
 
-        private static void Register(HttpListenerRequest request, HttpListenerResponse response, string root, string action)
+        /// <summary>
+        /// Answers the sign-in form's post with the signed-in page, and the data source form's post
+        /// with the registered page.
+        /// </summary>
+        private static void Post(HttpListenerRequest request, HttpListenerResponse response, string root, string action)
         {
             string body;
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
@@ -132,10 +156,23 @@ namespace ElleLix.Historian.HostedService
             }
 
             var form = HttpUtility.ParseQueryString(body);
+            var account = form["Account"];
+            if (string.IsNullOrWhiteSpace(account))
+            {
+                SignInForm(response, action, form["SubscriptionType"], "<p>An account name is needed.</p>");
+                return;
+            }
+
             var dataSourceName = form["DataSourceName"];
+            if (dataSourceName == null)
+            {
+                DataSourceForm(response, action, form["SubscriptionType"], account, string.Empty);
+                return;
+            }
+
             if (string.IsNullOrWhiteSpace(dataSourceName))
             {
-                SignInForm(response, action, form["SubscriptionType"], "<p>A data source name is needed.</p>");
+                DataSourceForm(response, action, form["SubscriptionType"], account, "<p>A data source name is needed.</p>");
                 return;
             }
 
