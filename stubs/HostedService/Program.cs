@@ -156,23 +156,24 @@ namespace ElleLix.Historian.HostedService
             }
 
             var form = HttpUtility.ParseQueryString(body);
+            var subscriptionType = form["SubscriptionType"];
             var account = form["Account"];
             if (string.IsNullOrWhiteSpace(account))
             {
-                SignInForm(response, action, form["SubscriptionType"], "<p>An account name is needed.</p>");
+                SignInForm(response, action, subscriptionType, "<p>An account name is needed.</p>");
                 return;
             }
 
             var dataSourceName = form["DataSourceName"];
             if (dataSourceName == null)
             {
-                DataSourceForm(response, action, form["SubscriptionType"], account, string.Empty);
+                DataSourceForm(response, action, subscriptionType, account, string.Empty);
                 return;
             }
 
             if (string.IsNullOrWhiteSpace(dataSourceName))
             {
-                DataSourceForm(response, action, form["SubscriptionType"], account, "<p>A data source name is needed.</p>");
+                DataSourceForm(response, action, subscriptionType, account, "<p>A data source name is needed.</p>");
                 return;
             }
 
@@ -185,7 +186,7 @@ namespace ElleLix.Historian.HostedService
 
             Write(response, "text/html", Page(
                 "Registered",
-                "<input type=\"hidden\" id=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(form["SubscriptionType"] ?? string.Empty) + "\" />"
+                "<input type=\"hidden\" id=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
                 + "<input type=\"hidden\" id=\"SolutionAlias\" value=\"" + HttpUtility.HtmlAttributeEncode(dataSourceName) + "\" />"
                 + "<p>Registering " + HttpUtility.HtmlEncode(dataSourceName) + "...</p>"
                 + "<div id=\"registrationDetails\" style=\"display:none\">" + HttpUtility.HtmlEncode(JsonConvert.SerializeObject(details)) + "</div>"));
