@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Web;
@@ -63,17 +64,17 @@ namespace ElleLix.Historian.HostedService
 
             if (request.HttpMethod == "GET" && path.Equals("/api/Settings/Regions", StringComparison.OrdinalIgnoreCase))
             {
-                var region = new Dictionary<string, object>
+                var regions = new[] { "Production", "Development", "Quality Assurance", "Integration" }.Select(type => new Dictionary<string, object>
                 {
                     ["Location"] = "Local",
-                    ["Type"] = "Production",
+                    ["Type"] = type,
                     ["DataSourceUrl"] = root + "/DataSource",
                     ["BaseUrl"] = root,
                     ["HelpUrl"] = root + "/Help/",
                     ["EssentialEnabled"] = true,
                     ["AlarmsEnabled"] = true
-                };
-                Write(response, "application/json", JsonConvert.SerializeObject(new { Regions = new[] { region } }));
+                });
+                Write(response, "application/json", JsonConvert.SerializeObject(new { Regions = regions }));
                 return;
             }
 
