@@ -119,7 +119,7 @@ namespace ElleLix.Historian.HostedService
                 "Sign in",
                 note
                 + "<form method=\"post\" action=\"" + action + "\">"
-                + "<input type=\"hidden\" name=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
+                + Hidden("name", "SubscriptionType", subscriptionType)
                 + "<label>Account name <input type=\"text\" name=\"Account\" /></label> "
                 + "<input type=\"submit\" value=\"Sign in\" />"
                 + "</form>"));
@@ -133,12 +133,12 @@ namespace ElleLix.Historian.HostedService
         {
             Write(response, "text/html", Page(
                 "Signed in",
-                "<input type=\"hidden\" id=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
+                Hidden("id", "SubscriptionType", subscriptionType)
                 + "<p>Signed in as " + HttpUtility.HtmlEncode(account) + ".</p>"
                 + note
                 + "<form method=\"post\" action=\"" + action + "\">"
-                + "<input type=\"hidden\" name=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
-                + "<input type=\"hidden\" name=\"Account\" value=\"" + HttpUtility.HtmlAttributeEncode(account) + "\" />"
+                + Hidden("name", "SubscriptionType", subscriptionType)
+                + Hidden("name", "Account", account)
                 + "<label>Data source name <input type=\"text\" name=\"DataSourceName\" /></label> "
                 + "<input type=\"submit\" value=\"Register\" />"
                 + "</form>"));
@@ -187,10 +187,18 @@ namespace ElleLix.Historian.HostedService
 
             Write(response, "text/html", Page(
                 "Registered",
-                "<input type=\"hidden\" id=\"SubscriptionType\" value=\"" + HttpUtility.HtmlAttributeEncode(subscriptionType ?? string.Empty) + "\" />"
-                + "<input type=\"hidden\" id=\"SolutionAlias\" value=\"" + HttpUtility.HtmlAttributeEncode(dataSourceName) + "\" />"
+                Hidden("id", "SubscriptionType", subscriptionType)
+                + Hidden("id", "SolutionAlias", dataSourceName)
                 + "<p>Registering " + HttpUtility.HtmlEncode(dataSourceName) + "...</p>"
                 + "<div id=\"registrationDetails\" style=\"display:none\">" + HttpUtility.HtmlEncode(JsonConvert.SerializeObject(details)) + "</div>"));
+        }
+
+        /// <summary>
+        /// A hidden input: the configurator reads one by its id, and a form posts one by its name.
+        /// </summary>
+        private static string Hidden(string attribute, string key, string value)
+        {
+            return "<input type=\"hidden\" " + attribute + "=\"" + key + "\" value=\"" + HttpUtility.HtmlAttributeEncode(value ?? string.Empty) + "\" />";
         }
 
         private static string Page(string title, string body)
