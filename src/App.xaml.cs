@@ -39,9 +39,9 @@ namespace ElleLix.Historian.CloudConfigurator
 
             // This must run before the next line, because it always stores a RegionApiUrl value,
             // either from configuration or the built-in address, unless reading the configuration
-            // throws.
+            // throws and leaves it unset.
             SetHelpUrl();   
-             DiagnosticsUrlValidation = Current.Properties[RegionApiUrl].ToString();
+             DiagnosticsUrlValidation = Current.Properties[RegionApiUrl]?.ToString();
              var window = new MainWindow();
              window.DataContext = new MainWindowViewModel();
              window.Show();
@@ -123,8 +123,8 @@ namespace ElleLix.Historian.CloudConfigurator
             if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings[PublisherProcessName]))
             {
                 // When the setting is missing or blank, the name built into the resources is used
-                // instead.
-                ConfigurationManager.AppSettings[PublisherProcessName] = global::ElleLix.Historian.CloudConfigurator.Properties.Resources.PublisherProcessName;
+                // instead. The app settings are read-only, so it is kept as an application property.
+                Current.Properties[PublisherProcessName] = global::ElleLix.Historian.CloudConfigurator.Properties.Resources.PublisherProcessName;
             }
 
             Current.Properties[InTouchAppPath] = InTouchHelper.GetIntouchApplicationPath();
@@ -144,7 +144,7 @@ namespace ElleLix.Historian.CloudConfigurator
                 // URL falls back to the hosted help page.
                 if (string.IsNullOrWhiteSpace(config.AppSettings.Settings[OnlineHelpUrl]?.Value))
                 {
-                    ConfigurationManager.AppSettings[OnlineHelpUrl] = "https://online.cloudhost.example/help/";
+                    Current.Properties[OnlineHelpUrl] = "https://online.cloudhost.example/help/";
                 }
 
                 // RegionApiFile is stored only when it is configured. Otherwise the property stays

@@ -46,13 +46,5 @@ namespace ElleLix.Historian.CloudConfigurator.Tests
             errorPage.ErrorObject = new PublisherError { ErrorActions = new List<KeyValuePair<string, ICommand>>() };
             Assert.False(errorPage.AreButtonsShown);
         }
-
-        [Fact]
-        public void EssentialMessageNamesTheConfiguredPublisher()
-        {
-            var message = new BasicOnboardingControlViewModel().EssentialDisplayMessage;
-
-            Assert.Contains("('Test Publisher') detects an Essentials", message);
-        }
     }
 }

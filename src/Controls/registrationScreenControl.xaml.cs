@@ -95,7 +95,7 @@ namespace ElleLix.Historian.CloudConfigurator.Controls
 
         private void RegistrationVmShowRegistrationPageRequested(object sender, EventArgs e)
         {
-            string regUrl = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];
+            string regUrl = (string)System.Windows.Application.Current.Properties["DataSourceRegistrationUrl"];
 
             // An empty target frame and null post data give a plain GET in this browser, carrying
             // the custom headers.

@@ -23,7 +23,7 @@ namespace ElleLix.Historian.CloudConfigurator.Controls
         public RegistrationScreenSuccessControl()
         {
             InitializeComponent();
-            var registerUri = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];
+            var registerUri = (string)System.Windows.Application.Current.Properties["DataSourceRegistrationUrl"];
             Uri url;
             if (App.Mode == PublisherType.RegisterMode) {
                 url = new Uri(registerUri + "/SuccessMode?mode=register");

@@ -4,6 +4,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
     using ElleLix.Historian.CloudConfigurator.Commands;
     using ElleLix.Historian.CloudConfigurator.Models;
     using System.Configuration;
+    using System.Windows;
     using System.Windows.Input;
 
     /// <summary>
@@ -22,9 +23,9 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
         {
             get
             {
-                // PublisherProcessName from the app settings fills the {0} placeholder; if the key
-                // is absent, string.Format puts an empty string there.
-                return string.Format(Properties.Resources.NewEssentialMessage, ConfigurationManager.AppSettings["PublisherProcessName"]);
+                // PublisherProcessName fills the {0} placeholder: the name App stored when the
+                // setting is missing or blank, else the one from the app settings.
+                return string.Format(Properties.Resources.NewEssentialMessage, Application.Current.Properties["PublisherProcessName"] ?? ConfigurationManager.AppSettings["PublisherProcessName"]);
             }
         }
 

@@ -90,9 +90,9 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             // here.
             var uri = new Uri(App.DiagnosticsUrlValidation);
 
-            if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["RegionAndType"]))
+            if (!string.IsNullOrEmpty(System.Windows.Application.Current.Properties["RegionAndType"] as string))
             {
-                this.Show("Connecting to MELNOVO Insight (" + System.Configuration.ConfigurationManager.AppSettings["RegionAndType"] + ")...");
+                this.Show("Connecting to MELNOVO Insight (" + System.Windows.Application.Current.Properties["RegionAndType"] + ")...");
             }
             else
             {

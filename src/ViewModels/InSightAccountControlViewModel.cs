@@ -5,6 +5,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
     using System.IO;
     using System.Linq;
     using System.Reflection;
+    using System.Windows;
     using System.Windows.Input;
     using ElleLix.Historian.CloudConfigurator.Commands;
     using ElleLix.Historian.CloudConfigurator.Models;
@@ -61,9 +62,9 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                 {
                     // Pushed so that the next screen's Back returns here.
                     App.NavigatePreviousViewModels.Push(ViewModelNavigate.GoToInsightAccountSelection);
-                    // Changes only the in-memory setting. An existing account registers through
+                    // Changes only the in-memory property. An existing account registers through
                     // BaseUrl plus "/DataSource", e.g. ".../api" becomes ".../api/DataSource".
-                    ConfigurationManager.AppSettings["DataSourceRegistrationUrl"] = ConfigurationManager.AppSettings["BaseUrl"] + "/DataSource";
+                    Application.Current.Properties["DataSourceRegistrationUrl"] = Application.Current.Properties["BaseUrl"] + "/DataSource";
                     // No type is chosen for an existing account, so the registration page reads it.
                     App.SubscriptionType = SubscriptionType.Unknown;
                     Mediator.Notify(ViewModelNavigate.GoToRegistrationScreenSelection, string.Empty);
@@ -117,7 +118,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
         /// </summary>
         private static void NavigateToBasic()
         {
-            ConfigurationManager.AppSettings["DataSourceRegistrationUrl"] = ConfigurationManager.AppSettings["BaseUrl"] + "/solution/CreateSolutionAndDataSource";
+            Application.Current.Properties["DataSourceRegistrationUrl"] = Application.Current.Properties["BaseUrl"] + "/solution/CreateSolutionAndDataSource";
             Mediator.Notify(ViewModelNavigate.GoToBasicOnboardingSelection, string.Empty);
         }
 
@@ -125,7 +126,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
         {
             // The trial path shows no choice screen, so the subscription type is fixed here.
             App.SubscriptionType = SubscriptionType.Trial;
-            ConfigurationManager.AppSettings["DataSourceRegistrationUrl"] = ConfigurationManager.AppSettings["BaseUrl"] + "/solution/CreateSolutionAndDataSource";
+            Application.Current.Properties["DataSourceRegistrationUrl"] = Application.Current.Properties["BaseUrl"] + "/solution/CreateSolutionAndDataSource";
             if (App.Mode == PublisherType.InTouch || App.Mode == PublisherType.InTouchMode)
             {
                 Mediator.Notify(ViewModelNavigate.GoToInTouchAppSelection, string.Empty);

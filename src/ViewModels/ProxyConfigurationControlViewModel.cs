@@ -144,11 +144,11 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                                                    }
                                                    else
                                                    {
-                                                       // Diagnostics runs against the registration URL from
-                                                       // app settings and then goes on to account
+                                                       // Diagnostics runs against the registration URL the
+                                                       // region page stored and then goes on to account
                                                        // selection; both are set before notifying because
                                                        // the diagnostics screen reads them from App.
-                                                       App.DiagnosticsUrlValidation = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];
+                                                       App.DiagnosticsUrlValidation = (string)Application.Current.Properties["DataSourceRegistrationUrl"];
                                                        App.DiagnosticsNextScreen = ViewModelNavigate.GoToInsightAccountSelection;
                                                        Mediator.Notify(ViewModelNavigate.GoToDiagnosticScreenSelection, string.Empty);
                                                    }

@@ -173,21 +173,22 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                       // on this page.
                       if (string.IsNullOrWhiteSpace(region?.DataSourceUrl))
                       {
-                          System.Windows.Forms.MessageBox.Show("No URL found for " + region.Location + "/" + region.Type + " combination");
+                          System.Windows.Forms.MessageBox.Show("No URL found for " + region?.Location + "/" + region?.Type + " combination");
                           return;
                       }
 
-                      // Later pages read these keys. For example, the diagnostics page shows
-                      // RegionAndType, which looks like "Europe/Production".
-                      ConfigurationManager.AppSettings["RegionAndType"] = region.Location + "/" + region.Type;
-                      ConfigurationManager.AppSettings["DataSourceRegistrationUrl"] = region.DataSourceUrl;
-                      ConfigurationManager.AppSettings["BaseUrl"] = region.BaseUrl;
+                      // Later pages read these application properties (the app settings are
+                      // read-only). For example, the diagnostics page shows RegionAndType, which
+                      // looks like "Europe/Production".
+                      Application.Current.Properties["RegionAndType"] = region.Location + "/" + region.Type;
+                      Application.Current.Properties["DataSourceRegistrationUrl"] = region.DataSourceUrl;
+                      Application.Current.Properties["BaseUrl"] = region.BaseUrl;
                       App.EssentialEnabled = region.EssentialEnabled;
                       App.AlarmsEnabled = region.AlarmsEnabled;
 
-                      if (string.IsNullOrEmpty(ConfigurationManager.AppSettings["OnlineProxyConfigHelpUrl"]))
+                      if (string.IsNullOrEmpty(Application.Current.Properties["OnlineProxyConfigHelpUrl"] as string))
                       {
-                          ConfigurationManager.AppSettings["OnlineProxyConfigHelpUrl"] = region.HelpUrl + "#Proxy.htm";
+                          Application.Current.Properties["OnlineProxyConfigHelpUrl"] = region.HelpUrl + "#Proxy.htm";
                       }
 
                       // Pushed before navigating, so Back on any of the following pages returns
@@ -211,7 +212,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                               // The diagnostics page checks DiagnosticsUrlValidation and goes to
                               // DiagnosticsNextScreen when it succeeds, so both must be set
                               // before navigating there.
-                              App.DiagnosticsUrlValidation = ConfigurationManager.AppSettings["DataSourceRegistrationUrl"];
+                              App.DiagnosticsUrlValidation = region.DataSourceUrl;
                               App.DiagnosticsNextScreen = ViewModelNavigate.GoToInsightAccountSelection;
                               Mediator.Notify(ViewModelNavigate.GoToDiagnosticScreenSelection, string.Empty);
                           }
@@ -376,7 +377,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                 Type = Integration,
                 DataSourceUrl = "https://int-server.example/DataSource",
                 BaseUrl = "https://int-server.example",
-                HelpUrl = "https://int-server.example/Help",
+                HelpUrl = "https://int-server.example/Help/",
                 EssentialEnabled = true,
                 AlarmsEnabled = true
             });

@@ -242,11 +242,10 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             string registrationRegion = string.Empty;
             try
             {
-                registrationRegion = ConfigurationManager.AppSettings["RegionAndType"];
+                registrationRegion = Application.Current.Properties["RegionAndType"] as string;
             }
             catch (Exception)
             {
-                // In config file , no AppSettings["RegionAndType"] is defined
             }
 
             return string.Format(
