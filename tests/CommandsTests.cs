@@ -22,17 +22,18 @@ namespace ElleLix.Historian.CloudConfigurator.Tests
         }
 
         [Fact]
-        public void SubscribeListsAMethodTextOnceWhateverItsTarget()
+        public void SubscribeListsEachTargetsCallbackOnce()
         {
             var first = new Recorder();
             var second = new Recorder();
+            Mediator.Subscribe("Rule.Twice", first.Record);
             Mediator.Subscribe("Rule.Twice", first.Record);
             Mediator.Subscribe("Rule.Twice", second.Record);
 
             Mediator.Notify("Rule.Twice", 1);
 
             Assert.Equal(1, first.Count);
-            Assert.Equal(0, second.Count);
+            Assert.Equal(1, second.Count);
         }
 
         [Fact]

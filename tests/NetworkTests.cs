@@ -50,7 +50,11 @@ namespace ElleLix.Historian.CloudConfigurator.Tests
         {
             using (new LocalHttpServer(RegistrationPort, HttpStatusCode.OK))
             {
-                Assert.True(DiagnosticsService.CanAccessGalletoOnline());
+                // Checks in a row each give their connection back, so none waits for a free one.
+                for (var check = 0; check < 3; check++)
+                {
+                    Assert.True(DiagnosticsService.CanAccessGalletoOnline());
+                }
             }
 
             using (new LocalHttpServer(RegistrationPort, HttpStatusCode.InternalServerError))

@@ -36,13 +36,17 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
         {
             var element = depObj as FrameworkElement;
             // Only FrameworkElement targets raise Loaded, so other objects and values that are not
-            // commands are ignored. The command runs with a null parameter each time Loaded fires.
+            // commands are ignored. The command set at the time runs with a null parameter each
+            // time Loaded fires; the handler is added once, so a new command replaces the old one.
             if (element != null && e.NewValue is ICommand) {
-                element.Loaded += (o, args) =>
-                {
-                    (e.NewValue as ICommand).Execute(null);
-                };
+                element.Loaded -= OnElementLoaded;
+                element.Loaded += OnElementLoaded;
             }
+        }
+
+        private static void OnElementLoaded(object sender, RoutedEventArgs args)
+        {
+            GetLoadedCommand((DependencyObject)sender)?.Execute(null);
         }
     }
 }

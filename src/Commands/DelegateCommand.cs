@@ -80,9 +80,14 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
         /// <remarks>
         /// The ICommand interface demands this event.  It's the standard event to which anyone
         /// may assign a delegate so that the delegate receives change notifications for the
-        /// <see cref="ICommand.CanExecute"></see> method of this command.
+        /// <see cref="ICommand.CanExecute"></see> method of this command. The delegate is hooked
+        /// to <see cref="CommandManager.RequerySuggested"></see>, so it runs whenever WPF requeries.
         /// </remarks>
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
 
         #region Infrastructure
 

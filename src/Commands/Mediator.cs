@@ -33,10 +33,10 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
             }
             else {
                 bool found = false;
-                // A callback is not added when one with the same method text is already listed,
-                // even if it is bound to a different target object.
+                // A callback is not added when the same method of the same target object is
+                // already listed; another object's callback is added.
                 foreach (Action<object> a in _pl_dict[token]) {
-                    if (a.Method.ToString() == callback?.Method.ToString()) {
+                    if (a.Method.ToString() == callback?.Method.ToString() && a.Target == callback?.Target) {
                         found = true;
                     }
                 }

@@ -50,8 +50,7 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
             var fileExtension = Path.GetExtension(ofd.FileName);
 
             var errorMessage = string.Empty;
-            if (".xls".Equals(fileExtension, StringComparison.OrdinalIgnoreCase) ||
-                ".xlsx".Equals(fileExtension, StringComparison.OrdinalIgnoreCase))
+            if (fileExtension.StartsWith(".xls", StringComparison.OrdinalIgnoreCase))
             {
                 // The importer assembly path comes from the PublisherProcess app setting and is
                 // loaded by reflection to run its own spreadsheet check.
@@ -73,8 +72,8 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
             }
             else
             {
-                // Every extension other than .xls and .xlsx, including anything picked under "All
-                // files", goes to the XML validator.
+                // Every extension other than the dialog's Excel ones (.xls*), including anything
+                // picked under "All files", goes to the XML validator.
                 var validator = new XMLValidator(ofd.FileName, (string)Application.Current.Properties["XmlImportXsdPath"]);
                 if (!validator.ValidateXmlImport())
                 {

@@ -148,9 +148,8 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
 
                 if (sender is XObject)
                 {
-                    // The cast assumes the sender is an element; an attribute sender would throw
-                    // here.
-                    xmlNode = (XElement)sender;
+                    // An attribute's error is reported on the element that holds it.
+                    xmlNode = sender as XElement ?? ((XObject)sender).Parent;
                     if (xmlNode.Name.LocalName.Equals("Tag", StringComparison.CurrentCultureIgnoreCase))
                     {
                         // A Tag element is its own parent for lookup, so its tagName child names

@@ -24,8 +24,8 @@ namespace ElleLix.Historian.CloudConfigurator.Services
             {
                 Logger.LogTrace("Checking if MELNOVO Insight can be accessed.");
                 // Only a 200 response counts; non-success statuses throw inside GetResponse and
-                // return false. The response is not disposed.
-                HttpWebResponse resp = (HttpWebResponse)WebRequest.Create(ConfigurationManager.AppSettings["DataSourceRegistrationUrl"]).GetResponse();
+                // return false. The response is disposed, so its connection goes back to the pool.
+                using HttpWebResponse resp = (HttpWebResponse)WebRequest.Create(ConfigurationManager.AppSettings["DataSourceRegistrationUrl"]).GetResponse();
                 Logger.LogTrace("Finished checking if MELNOVO Insight can be accessed. Status Code: " + resp.StatusCode);
                 return resp.StatusCode == HttpStatusCode.OK;
             }

@@ -73,6 +73,22 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             using (var worker = new BackgroundWorker())
             {
                 worker.DoWork += this.DoConnectivityCheck;
+                // A check that throws hides the progress and shows its error with Retry, as a
+                // failed check does.
+                worker.RunWorkerCompleted += (sender, e) =>
+                {
+                    if (e.Error != null)
+                    {
+                        this.Hide();
+                        Mediator.Notify(ViewModelNavigate.ShowPublisherError, new PublisherError
+                        {
+                            ErrorTitle = Resource.DiagnosticErrorTitle,
+                            ErrorMessage = e.Error.Message,
+                            AdditionalErrorMessage = Resource.DiagnosticAdditionalErrorMessage,
+                            ErrorActions = new List<KeyValuePair<string, ICommand>> { new KeyValuePair<string, ICommand>("Retry", this.OnConnectivityCheck) }
+                        });
+                    }
+                };
                 worker.RunWorkerAsync();
             }
         }

@@ -82,6 +82,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             // application checks apply to InTouch modes alone.
             if (App.Mode == PublisherType.RegisterMode || App.Mode == PublisherType.ImportMode)
             {
+                Mediator.Notify(ViewModelNavigate.GoToRegistrationScreenSelection, string.Empty);
                 return true;
             }
 

@@ -182,14 +182,16 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             try
             {
                 // Only the host of ConfiguredProxy is kept, so any scheme, path or port typed by
-                // the user is dropped and replaced by ConfiguredPort.
-                var proxyHost = new Uri(ConfiguredProxy).Host;
-                // A null, empty or relative value makes the Uri constructor throw, which is caught
-                // below, leaving the previous ProxyAddress in place.
+                // the user is dropped and replaced by ConfiguredPort. A host typed without a scheme
+                // is read as http.
+                var proxyHost = new UriBuilder(ConfiguredProxy).Host;
+                // A null, empty or unreadable value makes the UriBuilder throw, which is caught
+                // below and removes the previous ProxyAddress, so a cleared field means no proxy.
                 Application.Current.Properties["ProxyAddress"] = $"http://{proxyHost}:{ConfiguredPort}";
             }
             catch (Exception)
             {
+                Application.Current.Properties.Remove("ProxyAddress");
             }
         }
     }

@@ -126,7 +126,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     {
                         // The import path is optional; when it is empty the "-q" option is
                         // followed by an empty argument slot.
-                        importFilePath = string.Format(CultureInfo.InvariantCulture, "-f \"" + filePath + "\"");
+                        importFilePath = string.Format(CultureInfo.InvariantCulture, "-f \"{0}\"", filePath);
                     }
 
                     var arguments = string.Format(
@@ -149,7 +149,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                         }
                     }
 
-                    Process importer = Process.Start(new ProcessStartInfo(publisherProcess)
+                    using Process importer = Process.Start(new ProcessStartInfo(publisherProcess)
                     {
                         UseShellExecute = false,
                         Arguments = arguments,
@@ -166,7 +166,10 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     }
 
                     // Blocks the calling thread until the importer ends; its exit code becomes the
-                    // result.
+                    // result. Its input is closed and its output read first, so it can neither wait
+                    // for input nor block on a full output pipe.
+                    importer.StandardInput.Close();
+                    importer.StandardOutput.ReadToEnd();
                     importer.WaitForExit();
                     registrationExitCode = importer.ExitCode;
                     Logger.LogTrace(string.Format(CultureInfo.InvariantCulture, 
