@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;
 using System.Windows;

@@ -1,4 +1,3 @@
-using System.Configuration;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;

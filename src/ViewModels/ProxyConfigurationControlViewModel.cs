@@ -2,7 +2,6 @@ using ElleLix.Historian.CloudConfigurator.Commands;
 using ElleLix.Historian.CloudConfigurator.Helper;
 using ElleLix.Historian.CloudConfigurator.Models;
 using System;
-using System.Configuration;
 using System.Windows;
 using System.Windows.Input;
 

@@ -3,7 +3,6 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
-    using System.Configuration;
     using System.Data;
     using System.Globalization;
     using System.IO;
