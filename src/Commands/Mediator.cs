@@ -12,7 +12,7 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
         /// <summary>
         /// Dictionary of lists of subscribers
         /// </summary>
-        private static IDictionary<string, List<Action<object>>> _pl_dict
+        private static IDictionary<string, List<Action<object>>> _subscribers
             = new Dictionary<string, List<Action<object>>>();
 
         /// <summary>
@@ -26,23 +26,23 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
             // The first subscriber to a token creates its list. Tokens use the dictionary's
             // default comparer, so they are case-sensitive, and a null token throws
             // ArgumentNullException.
-            if (!_pl_dict.ContainsKey(token)) {
+            if (!_subscribers.ContainsKey(token)) {
                 var list = new List<Action<object>>();
                 list.Add(callback);
-                _pl_dict.Add(token, list);
+                _subscribers.Add(token, list);
             }
             else {
                 bool found = false;
                 // A callback is not added when the same method of the same target object is
                 // already listed; another object's callback is added.
-                foreach (Action<object> a in _pl_dict[token]) {
+                foreach (Action<object> a in _subscribers[token]) {
                     if (a.Method.ToString() == callback?.Method.ToString() && a.Target == callback?.Target) {
                         found = true;
                     }
                 }
 
                 if (!found) {
-                    _pl_dict[token].Add(callback);
+                    _subscribers[token].Add(callback);
                 }
             }
         }
@@ -54,8 +54,8 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
         /// <param name="callback">The object's method</param>
         public static void Unsubscribe(string token, Action<object> callback)
         {
-            if (_pl_dict.ContainsKey(token)) {
-                _pl_dict[token].Remove(callback);
+            if (_subscribers.ContainsKey(token)) {
+                _subscribers[token].Remove(callback);
             }
         }
 
@@ -67,11 +67,11 @@ namespace ElleLix.Historian.CloudConfigurator.Commands
         [SuppressMessage("Microsoft.Design", "CA1026:DefaultParametersShouldNotBeUsed")]
         public static void Notify(string token, object args = null)
         {
-            if (_pl_dict.ContainsKey(token)) {
+            if (_subscribers.ContainsKey(token)) {
                 // Callbacks run synchronously in subscription order. Subscribing or unsubscribing
                 // on the same token from inside a callback changes the list mid-enumeration, and
                 // the foreach then throws.
-                foreach (var item in _pl_dict[token]) {
+                foreach (var item in _subscribers[token]) {
                     item(args);
                 }
             }
