@@ -27,13 +27,13 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
         {
             // Null when no licensing implementation can be loaded; _pubLicenseInstance then stays
             // null and a new tenant always takes the trial path.
-            var licenseInstance = GetLicenseInstance();
+            var licensingType = GetLicensingType();
 
-            if (licenseInstance != null)
+            if (licensingType != null)
             {
                 // The type must have a public parameterless constructor; "as" leaves the field
                 // null if the object is not this IPublisherLicensing type.
-                _pubLicenseInstance = Activator.CreateInstance(licenseInstance) as IPublisherLicensing;
+                _pubLicenseInstance = Activator.CreateInstance(licensingType) as IPublisherLicensing;
             }
         }
 
@@ -137,7 +137,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             }
         }
 
-        private static Type GetLicenseInstance()
+        private static Type GetLicensingType()
         {
             try
             {
