@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics.CodeAnalysis;
-using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Windows;
@@ -113,8 +112,7 @@ namespace ElleLix.Historian.CloudConfigurator
             Current.Properties["RegistrationFile"] = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DataSourceReg.txt");
             // CodeBase is a file URI, so it is converted to a local path before taking the
             // directory.
-            var loacation = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            Uri uri = new Uri(loacation);
+            Uri uri = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase);
             string installPath = Path.GetDirectoryName(uri.LocalPath);
             // On a 64-bit OS the schema is looked for one folder above the install folder.
             // Otherwise it is looked for in the install folder itself.
@@ -172,7 +170,7 @@ namespace ElleLix.Historian.CloudConfigurator
             {
                 // A configuration error is shown to the user and startup continues with whatever
                 // was already set.
-                MessageBox.Show(ex.ToString(), string.Format(CultureInfo.InvariantCulture, "Error handled reading configuration"));
+                MessageBox.Show(ex.ToString(), "Error handled reading configuration");
             }
         }
         #endregion

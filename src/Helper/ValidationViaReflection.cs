@@ -45,11 +45,10 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
                     return false;
                 }
 
-                var localErrorMsg = string.Empty;
                 // Validate is called through reflection with an out string; the invoke writes that
                 // out value back into this array slot, which is why it is read from parameters[1]
                 // afterwards.
-                var parameters = new object[] { excelPath, localErrorMsg };
+                var parameters = new object[] { excelPath, string.Empty };
 
                 //// Invoke Validate method
                 var success = method.Invoke(null, parameters);

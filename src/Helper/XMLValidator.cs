@@ -220,8 +220,7 @@ namespace ElleLix.Historian.CloudConfigurator.Helper
                 error = File.ReadAllLines(this.xmlFile)[lineNumber > 0 ? (lineNumber - 1) : 0].Trim();
             }
 
-            var message = string.Format(CultureInfo.CurrentCulture, Resources.InvalidXmlFile, lineNumber, this.xmlFile, error).Replace("\\n", Environment.NewLine);
-            this.ErrorMessage = message;
+            this.ErrorMessage = string.Format(CultureInfo.CurrentCulture, Resources.InvalidXmlFile, lineNumber, this.xmlFile, error).Replace("\\n", Environment.NewLine);
         }
     }
 }

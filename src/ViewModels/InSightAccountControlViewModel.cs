@@ -156,10 +156,8 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                 var licensingAssembly = Assembly.LoadFile(Path.Combine(path, assemblySplit[0] + ".dll"));
                 // Matches by interface name, ignoring case. The first public concrete match wins,
                 // and the result is null if there is none.
-                var licensingImplClassType = licensingAssembly.GetTypes()
+                return licensingAssembly.GetTypes()
                     .FirstOrDefault(t => t.IsPublic && !t.IsAbstract && t.GetInterface("IPublisherLicensing", true) != null);
-
-                return licensingImplClassType;
             }
             catch (Exception)
             {

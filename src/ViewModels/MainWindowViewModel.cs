@@ -1,6 +1,5 @@
 using ElleLix.Historian.CloudConfigurator.Commands;
 using ElleLix.Historian.CloudConfigurator.Models;
-using ElleLix.Historian.CloudConfigurator.ViewModels;
 using System.Linq;
 
 namespace ElleLix.Historian.CloudConfigurator.ViewModels
@@ -145,7 +144,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
         /// <param name="obj">Publisher error to display</param>
         private void ShowPublisherError(object obj)
         {
-            ((PublisherErrorControlViewModel)PageViewModels[11]).ErrorObject = ((PublisherError)obj);
+            ((PublisherErrorControlViewModel)PageViewModels[11]).ErrorObject = (PublisherError)obj;
             // ErrorObject is set before the page is shown so the error page already holds the
             // error and its button state when it becomes current.
             ChangeViewModel(PageViewModels[11]);

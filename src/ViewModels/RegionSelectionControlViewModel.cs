@@ -323,15 +323,14 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     AlarmsEnabled = x["AlarmsEnabled"] != null && (bool)x["AlarmsEnabled"]
                 }).ToList();
 
-                var regionArray = regionInfo.ToArray();
                 // An empty array is treated as a failure, so the user still gets the defaults
                 // rather than an empty list.
-                if (regionArray.Length == 0)
+                if (regionInfo.Count == 0)
                 {
                     throw new DataException("No Regions found");
                 }
 
-                regions.AddRange(regionArray);
+                regions.AddRange(regionInfo);
             }
             catch (Exception ex)
             {
