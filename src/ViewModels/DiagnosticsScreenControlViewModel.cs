@@ -80,13 +80,7 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
                     if (e.Error != null)
                     {
                         this.Hide();
-                        Mediator.Notify(ViewModelNavigate.ShowPublisherError, new PublisherError
-                        {
-                            ErrorTitle = Resource.DiagnosticErrorTitle,
-                            ErrorMessage = e.Error.Message,
-                            AdditionalErrorMessage = Resource.DiagnosticAdditionalErrorMessage,
-                            ErrorActions = new List<KeyValuePair<string, ICommand>> { new KeyValuePair<string, ICommand>("Retry", this.OnConnectivityCheck) }
-                        });
+                        this.ShowDiagnosticError(e.Error.Message);
                     }
                 };
                 worker.RunWorkerAsync();
@@ -144,20 +138,30 @@ namespace ElleLix.Historian.CloudConfigurator.ViewModels
             // the screen the previous page chose.
             if (isError)
             {
-                var publisherError = new PublisherError
-                {
-                    ErrorTitle = Resource.DiagnosticErrorTitle,
-                    ErrorMessage = errorMessage,
-                    AdditionalErrorMessage = Resource.DiagnosticAdditionalErrorMessage,
-                    ErrorActions = new List<KeyValuePair<string, ICommand>> { new KeyValuePair<string, ICommand>("Retry", this.OnConnectivityCheck) }
-                };
-
-                Mediator.Notify(ViewModelNavigate.ShowPublisherError, publisherError);
+                this.ShowDiagnosticError(errorMessage);
             }
             else
             {
                 Mediator.Notify(App.DiagnosticsNextScreen, string.Empty);
             }
+        }
+
+        /// <summary>
+        /// Shows the diagnostics error page with this message and a Retry action that reruns the
+        /// check.
+        /// </summary>
+        /// <param name="errorMessage">The error message.</param>
+        private void ShowDiagnosticError(string errorMessage)
+        {
+            var publisherError = new PublisherError
+            {
+                ErrorTitle = Resource.DiagnosticErrorTitle,
+                ErrorMessage = errorMessage,
+                AdditionalErrorMessage = Resource.DiagnosticAdditionalErrorMessage,
+                ErrorActions = new List<KeyValuePair<string, ICommand>> { new KeyValuePair<string, ICommand>("Retry", this.OnConnectivityCheck) }
+            };
+
+            Mediator.Notify(ViewModelNavigate.ShowPublisherError, publisherError);
         }
 
         /// <summary>
